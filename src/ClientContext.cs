@@ -19,7 +19,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService
 
             if (Config == null)
             {
-                string serverConfigeStr = APIUtil.GetRequest("https://user.epos-config.example/epos.json");
+                string serverConfigeStr = APIUtil.GetRequest(System.Configuration.ConfigurationManager.AppSettings["EposConfigUrl"] ?? "https://user.epos-config.example/epos.json");
                 if (string.IsNullOrEmpty(serverConfigeStr))
                 {
                     throw new Exception("助手联网异常，无法获取线上配置");

@@ -1,0 +1,40 @@
+using System;
+using System.Configuration;
+using System.Threading;
+using System.Web.Http;
+using System.Web.Http.SelfHost;
+
+namespace JalviNo.Dinner.MobileShop.ClientService
+{
+    /// <summary>
+    /// 客户端服务启动
+    /// </summary>
+    public class Program
+    {
+        static void Main(string[] args)
+        {
+            string url = ConfigurationManager.AppSettings["ListenUrl"];
+            using (HttpSelfHostServer server = StartServer(url))
+            {
+                ClientLogger.Info("客户端服务已启动，监听：" + url);
+                Console.WriteLine("客户端服务已启动，监听：" + url);
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+
+        /// <summary>
+        /// 注册业务服务并在 url 上打开 Web API
+        /// </summary>
+        public static HttpSelfHostServer StartServer(string url)
+        {
+            ClientContext.ServiceAssembly = ClientServiceHandler.GetExecuteAssembly();
+            ServiceFactory.InitService();
+
+            HttpSelfHostConfiguration config = new HttpSelfHostConfiguration(url);
+            config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}");
+            HttpSelfHostServer server = new HttpSelfHostServer(config);
+            server.OpenAsync().Wait();
+            return server;
+        }
+    }
+}
