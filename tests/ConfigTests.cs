@@ -1,4 +1,3 @@
-using JalviNo.Dinner.MobileShop.ClientService.ClientController;
 using JalviNo.Dinner.MobileShop.ClientService.Util;
 using JalviNo.Dinner.MobileShop.NetworkMiddleware;
 using System.Collections.Generic;
@@ -8,8 +7,6 @@ namespace ClientService.Tests
 {
     public class ConfigTests : TestBase
     {
-        private readonly ConfigController config = new ConfigController();
-
         private static List<Dictionary<string, object>> Rows(APIResult result)
         {
             Assert.True(result.State, result.Msg);

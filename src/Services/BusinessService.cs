@@ -102,6 +102,14 @@ namespace JalviNo.Dinner.MobileShop.ClientService.Services
         }
 
         /// <summary>
+        /// 账单的下一个明细序号
+        /// </summary>
+        protected static int NextLineId(DbHelper db, string billno)
+        {
+            return (int)db.Scalar("SELECT COALESCE(MAX(id), 0) + 1 FROM cybr_u_tmp_orderdish WHERE billno=@p0", billno);
+        }
+
+        /// <summary>
         /// 明细金额：赠送为 0，否则 (单价*数量+加价)*折扣/100
         /// </summary>
         protected static decimal LineAmount(decimal price, decimal num, decimal amt_add, decimal discount, string presentflag)

@@ -57,7 +57,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.Util
             return ClientID;
         }
 
-        private static string getServerRoot()
+        internal static string getServerRoot()
         {
             string url = "";
             if (ClientContext.IsTest)
