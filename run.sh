@@ -13,7 +13,7 @@ fi
 pgver=$(ls /usr/lib/postgresql | sort -n | tail -1)
 pg_ctlcluster "$pgver" main start 2>/dev/null || true
 pgsql() { su postgres -c "psql -tAc \"$1\""; }
-until pgsql "SELECT 1" >/dev/null 2>&1; do sleep 1; done
+for i in $(seq 30); do pgsql "SELECT 1" >/dev/null 2>&1 && break; sleep 1; done
 [ "$(pgsql "SELECT 1 FROM pg_roles WHERE rolname='epos'")" = 1 ] || pgsql "CREATE ROLE epos LOGIN PASSWORD 'epos'"
 newdb=0
 [ "$(pgsql "SELECT 1 FROM pg_database WHERE datname='epos'")" = 1 ] || { su postgres -c "createdb -O epos epos"; newdb=1; }
