@@ -109,7 +109,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
             string uuid = Guid.NewGuid().ToString();
 
 
-            string vch_dcz = memberData != null && memberData.Data != null ? ((object)memberData.Data).ToString() : "";
+            string vch_dcz = memberData != null && memberData.Data != null ? memberData.Data.ToString() : "";
             var memberInfo = JsonConvert.DeserializeObject<MemberInfo>(vch_dcz);
             if (memberInfo == null)
             {
@@ -122,7 +122,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                 return new APIResult { State = false, Msg = "获取线下开单号失败" };
             }
 
-            string billno = ((object)apiRequestBillNo.Data).ToString();
+            string billno = apiRequestBillNo.Data.ToString();
             //到线下获取菜品编号开始址
             List<cybr_u_tmp_orderdish> dishList = new List< cybr_u_tmp_orderdish >();
             List<cybr_u_orderdish_memo> memoList = new List<cybr_u_orderdish_memo>();
@@ -133,7 +133,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                 return new APIResult { State = false, Msg = "获取线下菜品IntId失败" };
             }
             //线上转线下相关类
-            int int_id = Convert.ToInt32(((object)intIdResult.Data).ToString());
+            int int_id = Convert.ToInt32(intIdResult.Data.ToString());
             OnlineModelConvertOffline(order, tableno, billno, int_id, dishList, memoList);
 
 
@@ -141,7 +141,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
             string basicMemoData = JsonConvert.SerializeObject(memoList);
             //将需要送的会员信息转换成JSON字符串
 
-            string member_info = memberData!=null&&memberData.Data!=null? ((object)memberData.Data).ToStr():"";
+            string member_info = memberData!=null&&memberData.Data!=null? memberData.Data.ToStr():"";
             if (memberInfo.IsTempMember=="1"){//临时会员
                 member_info = "";
             }
@@ -158,7 +158,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
              
             if(result.Data!=null)
             {
-                List<ReturnOrderDetailInfo> orderDatas = JsonConvert.DeserializeObject<List<ReturnOrderDetailInfo>>(((object)result.Data).ToStr());
+                List<ReturnOrderDetailInfo> orderDatas = JsonConvert.DeserializeObject<List<ReturnOrderDetailInfo>>(result.Data.ToStr());
                 if (orderDatas.Count > 0)
                 {
                     if (string.IsNullOrEmpty(orderDatas.First().payno))
@@ -173,7 +173,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                         }
                         if (payNoResult.Data != null)
                         {
-                            orderDatas.First().payno = ((object)payNoResult.Data).ToStr();
+                            orderDatas.First().payno = payNoResult.Data.ToStr();
                         }
                         else
                         {
@@ -431,7 +431,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                 APIResult memberData = orderService.GetMemberInfo(sxid, phoneno, "", opId);
                 //查询用户信息开始
                 string reqUuid = Guid.NewGuid().ToString();
-                memberInfo = JsonConvert.DeserializeObject<MemberInfo>(memberData != null && memberData.Data != null ? ((object)memberData.Data).ToString() : "");
+                memberInfo = JsonConvert.DeserializeObject<MemberInfo>(memberData != null && memberData.Data != null ? memberData.Data.ToString() : "");
 
             }
             if(memberInfo==null)
@@ -446,14 +446,14 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                 return new APIResult { State = false, Msg = "获取线下开单号失败" };
             }
 
-            string billno = ((object)apiRequestBillNo.Data).ToString();
+            string billno = apiRequestBillNo.Data.ToString();
             //到线下获取菜品编号开始址
             APIResult intIdResult = orderService.GetOrderIntId(billno, tableno);
             if (intIdResult == null || !intIdResult.State)
             {
                 return new APIResult { State = false, Msg = "获取线下菜品IntId失败" };
             }
-            int int_id = Convert.ToInt32(((object)intIdResult.Data).ToString());
+            int int_id = Convert.ToInt32(intIdResult.Data.ToString());
             List<cybr_u_tmp_orderdish> dishList = new List<cybr_u_tmp_orderdish>();
             List<cybr_u_orderdish_memo> memoList = new List<cybr_u_orderdish_memo>();
    
@@ -513,7 +513,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
             }
             
             string reqUuid = Guid.NewGuid().ToString();
-            MemberInfo memberInfo = JsonConvert.DeserializeObject<MemberInfo>(memberData != null && memberData.Data != null ? ((object)memberData.Data).ToString() : "");
+            MemberInfo memberInfo = JsonConvert.DeserializeObject<MemberInfo>(memberData != null && memberData.Data != null ? memberData.Data.ToString() : "");
             if (memberInfo == null)
             {
                 memberInfo = new MemberInfo();
@@ -526,7 +526,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
             {
                 return new APIResult { State = false, Msg = "获取线下菜品IntId失败" };
             }
-            int int_id = Convert.ToInt32(((object)intIdResult.Data).ToString());
+            int int_id = Convert.ToInt32(intIdResult.Data.ToString());
             List<cybr_u_tmp_orderdish> dishList = new List<cybr_u_tmp_orderdish>();
             List<cybr_u_orderdish_memo> memoList = new List<cybr_u_orderdish_memo>();
 
