@@ -68,7 +68,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService
                                         ClientLogger.Info("注册EPos3业务服务成功：" + i.FullName);
                                     }
                                 }
-                                catch (Exception ex)
+                                catch (Exception)
                                 {
                                     ClientLogger.Info("注册EPos3业务服务失败：" + i.FullName);
                                 }
@@ -95,7 +95,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService
                 T s = windsor.Resolve<T>();
                 return s;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 Type t = typeof(T);
                 ClientLogger.Info("CreateService Error return null " + t.FullName);

@@ -106,9 +106,6 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                 memberData = orderService.GetMemberInfo(sxid, phoneno, "", opId);
             }
 
-            string uuid = Guid.NewGuid().ToString();
-
-
             string vch_dcz = memberData != null && memberData.Data != null ? memberData.Data.ToString() : "";
             var memberInfo = JsonConvert.DeserializeObject<MemberInfo>(vch_dcz);
             if (memberInfo == null)
@@ -417,20 +414,17 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
             var phoneno = param.phoneno;
             var tableno = param.siss_tno;
             string opId = "";
-            string seatid = "0"; // 餐台ID
             string num = "1";
             //产生订单号
             if (string.IsNullOrEmpty(order.UID)) order.UID = Guid.NewGuid().ToString();
 
 
-            string t_join_kind = "";
             string memberId = "";
             MemberInfo memberInfo = null;
             if (!string.IsNullOrEmpty(sxid))
             {
                 APIResult memberData = orderService.GetMemberInfo(sxid, phoneno, "", opId);
                 //查询用户信息开始
-                string reqUuid = Guid.NewGuid().ToString();
                 memberInfo = JsonConvert.DeserializeObject<MemberInfo>(memberData != null && memberData.Data != null ? memberData.Data.ToString() : "");
 
             }
@@ -499,10 +493,8 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
             var sxid = param.sxid;
             var phoneno = param.phoneno;
             var tableno = param.siss_tno;
-            string opId = "";
             var reserveId = param.reserveId;
-            string seatid = "0"; // 餐台ID
-            string num = "", memberId = "", msgId = "";
+            string memberId = "", msgId = "";
             //产生订单号
             if (string.IsNullOrEmpty(order.UID)) order.UID = Guid.NewGuid().ToString();
 
@@ -512,7 +504,6 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                 memberData = orderService.GetMemberInfo(sxid, phoneno, "", msgId);
             }
             
-            string reqUuid = Guid.NewGuid().ToString();
             MemberInfo memberInfo = JsonConvert.DeserializeObject<MemberInfo>(memberData != null && memberData.Data != null ? memberData.Data.ToString() : "");
             if (memberInfo == null)
             {
