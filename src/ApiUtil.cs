@@ -28,11 +28,11 @@ namespace JalviNo.Dinner.MobileShop.ClientService
             string result = null;
             try
             {
-                byte[] postDataD = Encoding.UTF8.GetBytes(data);
+                byte[] postData = Encoding.UTF8.GetBytes(data);
                 System.Net.WebClient client = new System.Net.WebClient();
                 client.Headers.Add("Content-Type", "application/json");
-                client.Headers.Add("ContentLength", postDataD.Length.ToString());
-                byte[] resData = client.UploadData(url, "POST", postDataD);
+                client.Headers.Add("ContentLength", postData.Length.ToString());
+                byte[] resData = client.UploadData(url, "POST", postData);
                 result = Encoding.UTF8.GetString(resData);
             }
             catch (Exception ex)

@@ -19,13 +19,13 @@ namespace JalviNo.Dinner.MobileShop.ClientService
 
             if (Config == null)
             {
-                string serverConfigeStr = APIUtil.GetRequest(System.Configuration.ConfigurationManager.AppSettings["EposConfigUrl"] ?? "https://user.epos-config.example/epos.json");
-                if (string.IsNullOrEmpty(serverConfigeStr))
+                string serverConfigStr = APIUtil.GetRequest(System.Configuration.ConfigurationManager.AppSettings["EposConfigUrl"] ?? "https://user.epos-config.example/epos.json");
+                if (string.IsNullOrEmpty(serverConfigStr))
                 {
                     throw new Exception("助手联网异常，无法获取线上配置");
                 }
-                ClientLogger.Info("epos.json : " + serverConfigeStr);
-                Config = JsonConvert.DeserializeObject<ServerConfig>(serverConfigeStr);
+                ClientLogger.Info("epos.json : " + serverConfigStr);
+                Config = JsonConvert.DeserializeObject<ServerConfig>(serverConfigStr);
             }
         }
 

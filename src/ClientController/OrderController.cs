@@ -311,15 +311,15 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                         else
                         {
                             //旧格式
-                            List<string> behloist = item.behaviors.Split('|').ToList();
+                            List<string> behaviorList = item.behaviors.Split('|').ToList();
 
                             string memoStr = "";
-                            foreach (var behavior in behloist)
+                            foreach (var behavior in behaviorList)
                             {
                                 string[] itemArr = behavior.Split('^');
                                 if (itemArr.Length == 5)
                                 {
-                                    int intlid = behloist.IndexOf(behavior) + 1;
+                                    int intlid = behaviorList.IndexOf(behavior) + 1;
                                     int numBeh = int.Parse(itemArr[2]);
                                     decimal priceBeh = 0;
                                     decimal.TryParse(itemArr[3], out priceBeh);
