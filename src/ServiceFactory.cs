@@ -92,13 +92,11 @@ namespace JalviNo.Dinner.MobileShop.ClientService
         {
             try
             {
-                T s = windsor.Resolve<T>();
-                return s;
+                return windsor.Resolve<T>();
             }
             catch (Exception)
             {
-                Type t = typeof(T);
-                ClientLogger.Info("CreateService Error return null " + t.FullName);
+                ClientLogger.Info("CreateService Error return null " + typeof(T).FullName);
                 return default(T);
             }
         }

@@ -85,9 +85,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                 if (str.Length > 1)
                 {
                     dataType = str[0];
-                    if (int.TryParse(str[1], out pageIndex))
-                    { }
-                    else
+                    if (!int.TryParse(str[1], out pageIndex))
                     {
                         pageIndex = 1;
                     }
