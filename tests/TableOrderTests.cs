@@ -45,20 +45,21 @@ namespace ClientService.Tests
         public void RequestOfflineDataPricesLines()
         {
             var request = OrderOf("A01", "u1",
-                Dish("D001", 1, 28, "[{\"BehaviorNo\":\"B02\",\"BehaviorName\":\"大份\",\"AddPrice\":5,\"Count\":1,\"QtyFlag\":\"N\"}]"),
-                Dish("D002", 1, 26, "B01^加辣^1^0^N|B02^大份^1^5^B"),
+                Dish("D001", 2, 28, "[{\"BehaviorNo\":\"B01\",\"BehaviorName\":\"加辣\",\"AddPrice\":1,\"Count\":1,\"QtyFlag\":\"N\"},"
+                    + "{\"BehaviorNo\":\"B02\",\"BehaviorName\":\"大份\",\"AddPrice\":5,\"Count\":1,\"QtyFlag\":\"B\"}]"),
+                Dish("D002", 2, 26, "B01^加辣^1^0^N|B02^大份^1^5^B"),
                 Dish("Dis0005", 1, -3));
             var lines = (List<ReturnOrderDetailInfo>)order.RequestOfflineData(request).Data;
             Assert.Equal(2, lines.Count);
             Assert.StartsWith("P", lines[0].payno);
-            Assert.Equal(new[] { 33m, 31m }, new[] { lines[0].num_amt, lines[1].num_amt });
-            Assert.Equal("33.00", lines[0].ticket_amt);
+            Assert.Equal(new[] { 68m, 62m }, new[] { lines[0].num_amt, lines[1].num_amt });
+            Assert.Equal("68.00", lines[0].ticket_amt);
             Assert.Equal("0", Row("SELECT state FROM dinner_table WHERE tableno='A01'")["state"]);
 
             request.sxid = "M001";
             request.phoneno = "13800000001";
             lines = (List<ReturnOrderDetailInfo>)order.RequestOfflineData(request).Data;
-            Assert.Equal(new[] { 29.7m, 27.9m }, new[] { lines[0].num_amt, lines[1].num_amt });
+            Assert.Equal(new[] { 61.2m, 55.8m }, new[] { lines[0].num_amt, lines[1].num_amt });
         }
 
         [Fact]

@@ -56,7 +56,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
         public APIResult Login(string uuid, string id, string pwd)
         {
             APIResult aResult = new APIResult();
-            Request<DefaultRequest> data = new Request<DefaultRequest>();
+            Request<DefaultRequest> data = new Request<DefaultRequest>() { DeviceId = uuid };
             data.Data = new DefaultRequest();
             data.Data.Content = JsonConvert.SerializeObject(new { id = id, pwd = pwd });
             aResult = _systemOperServices.Login(data);

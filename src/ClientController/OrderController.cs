@@ -279,7 +279,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                                         weigh="N"
 
                                     });
-                                    adj_add += ((ii.AddPrice??0) * (item.ordernum??1));
+                                    adj_add += (ii.AddPrice??0);
                                 }
                                 else
                                 {
@@ -314,12 +314,13 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                             List<string> behaviorList = item.behaviors.Split('|').ToList();
 
                             string memoStr = "";
+                            int intlid = 0;
                             foreach (var behavior in behaviorList)
                             {
+                                intlid++;
                                 string[] itemArr = behavior.Split('^');
                                 if (itemArr.Length == 5)
                                 {
-                                    int intlid = behaviorList.IndexOf(behavior) + 1;
                                     int numBeh = int.Parse(itemArr[2]);
                                     decimal priceBeh = 0;
                                     decimal.TryParse(itemArr[3], out priceBeh);
@@ -341,7 +342,7 @@ namespace JalviNo.Dinner.MobileShop.ClientService.ClientController
                                             weigh = "N"
 
                                         });
-                                        adj_add += priceBeh * (item.ordernum??1);
+                                        adj_add += priceBeh;
                                         memoStr += itemArr[1] + ";";
                                     }
                                     else
