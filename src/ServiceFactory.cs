@@ -36,50 +36,51 @@ namespace JalviNo.Dinner.MobileShop.ClientService
                 {
                     return;//防止多次加载
                 }
-            }
 
-            try
-            {
-                ///读取业务服务模块集合
-                Type[] types = ClientContext.ServiceAssembly.GetTypes();
-
-                ClientLogger.Info("开始注册EPos3业务服务");
-
-                ///循环业务服务模块
-                foreach (Type t in types)
+                try
                 {
-                    /// 找到 服务接口
-                    Type[] its = t.GetInterfaces();
+                    ///读取业务服务模块集合
+                    Type[] types = ClientContext.ServiceAssembly.GetTypes();
 
-                    if (its.Contains(typeof(IBaseBusiness)))
+                    ClientLogger.Info("开始注册EPos3业务服务");
+
+                    ///循环业务服务模块
+                    foreach (Type t in types)
                     {
-                        foreach (Type i in its)
-                        {
-                            if (i.GetInterfaces().Contains(typeof(IBaseBusiness)))
-                            {
-                                ClientLogger.Info("找到EPos3业务接口：" + i.FullName);
+                        /// 找到 服务接口
+                        Type[] its = t.GetInterfaces();
 
-                                try
+                        if (its.Contains(typeof(IBaseBusiness)))
+                        {
+                            foreach (Type i in its)
+                            {
+                                if (i.GetInterfaces().Contains(typeof(IBaseBusiness)))
                                 {
-                                    if (i != typeof(IBaseBusiness))
+                                    ClientLogger.Info("找到EPos3业务接口：" + i.FullName);
+
+                                    try
                                     {
-                                        /// 注册服务
-                                        windsor.Register(Component.For(i).ImplementedBy(t).LifestyleTransient());
-                                        ClientLogger.Info("注册EPos3业务服务成功：" + i.FullName);
+                                        if (i != typeof(IBaseBusiness))
+                                        {
+                                            /// 注册服务
+                                            windsor.Register(Component.For(i).ImplementedBy(t).LifestyleTransient());
+                                            ClientLogger.Info("注册EPos3业务服务成功：" + i.FullName);
+                                        }
                                     }
-                                }
-                                catch (Exception)
-                                {
-                                    ClientLogger.Info("注册EPos3业务服务失败：" + i.FullName);
+                                    catch (Exception)
+                                    {
+                                        ClientLogger.Info("注册EPos3业务服务失败：" + i.FullName);
+                                    }
                                 }
                             }
                         }
                     }
                 }
-            }
-            catch (Exception ex)
-            {
-                ClientLogger.Info("EPos3业务服务初始化失败：" + ClientContext.ServiceAssembly.FullName, ex);
+                catch (Exception ex)
+                {
+                    ClientLogger.Info("EPos3业务服务初始化失败：" + ClientContext.ServiceAssembly.FullName, ex);
+                    windsor = null;
+                }
             }
         }
 
