@@ -32,9 +32,22 @@ namespace JalviNo.Dinner.MobileShop.ClientService
 
             HttpSelfHostConfiguration config = new HttpSelfHostConfiguration(url);
             config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}");
-            HttpSelfHostServer server = new HttpSelfHostServer(config);
-            server.OpenAsync().Wait();
-            return server;
+            for (int attempt = 1; ; attempt++)
+            {
+                HttpSelfHostServer server = new HttpSelfHostServer(config);
+                try
+                {
+                    server.OpenAsync().Wait();
+                    return server;
+                }
+                catch (AggregateException ex) when (attempt < 3 && ex.InnerException is NullReferenceException)
+                {
+                    //Mono 的 SelfHost 偶尔在打开监听时抛出空引用，重新打开
+                    ClientLogger.Info("打开监听失败，重试：" + url, ex);
+                    server.CloseAsync().Wait();
+                    server.Dispose();
+                }
+            }
         }
     }
 }
