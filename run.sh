@@ -11,7 +11,10 @@ if ! command -v mono >/dev/null || ! command -v pg_ctlcluster >/dev/null || ! dp
 fi
 
 pgver=$(ls /usr/lib/postgresql | sort -n | tail -1)
-pg_ctlcluster "$pgver" main start 2>/dev/null || true
+if ! pg_lsclusters -h "$pgver" main | grep -q online; then
+  rm -f /var/run/postgresql/.s.PGSQL.*.lock  # 集群未运行时残留的套接字锁文件会阻止启动
+  pg_ctlcluster "$pgver" main start || true
+fi
 pgsql() { su postgres -c "psql -tAc \"$1\""; }
 for i in $(seq 30); do pgsql "SELECT 1" >/dev/null 2>&1 && break; sleep 1; done
 [ "$(pgsql "SELECT 1 FROM pg_roles WHERE rolname='epos'")" = 1 ] || pgsql "CREATE ROLE epos LOGIN PASSWORD 'epos'"
