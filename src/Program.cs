@@ -30,10 +30,11 @@ namespace JalviNo.Dinner.MobileShop.ClientService
             ClientContext.ServiceAssembly = ClientServiceHandler.GetExecuteAssembly();
             ServiceFactory.InitService();
 
-            HttpSelfHostConfiguration config = new HttpSelfHostConfiguration(url);
-            config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}");
             for (int attempt = 1; ; attempt++)
             {
+                //每次打开用新的配置：沿用失败那次的配置，新服务器对每个请求都返回 500
+                HttpSelfHostConfiguration config = new HttpSelfHostConfiguration(url);
+                config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{action}");
                 HttpSelfHostServer server = new HttpSelfHostServer(config);
                 try
                 {
